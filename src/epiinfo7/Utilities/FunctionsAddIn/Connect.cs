@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.Office.Core;
+using Microsoft.VisualStudio.CommandBars;
 using Extensibility;
 using EnvDTE;
 using System.Windows.Forms;
@@ -45,7 +45,7 @@ namespace FunctionsAddIn {
 				
 				object []contextGUIDS = new object[] { };
 				Commands cm = applicationObject.Commands;
-				_CommandBars _cmNew = applicationObject.CommandBars;
+				_CommandBars _cmNew = (_CommandBars)applicationObject.CommandBars;
 				try
 				{
 					CommandBar codeBar = _cmNew["Code Window"];
