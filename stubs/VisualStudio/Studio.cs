@@ -114,8 +114,8 @@ namespace VisualStudio {
 		public TextRanges get_TextRanges() { return null; }
 		public void Cut() {
 			Studio.Clipboard = get_Text();
-			Text = Text.Remove(Math.Min(Anchor, Active), Studio.Clipboard.Length);
 			Anchor = Active = Math.Min(Anchor, Active);
+			Text = Text.Remove(Active, Studio.Clipboard.Length);
 		}
 		public void MoveToLineAndOffset(int line, int offset, bool extend) {
 			Active = LineStart(line) + Math.Max(offset - 1, 0);
@@ -140,10 +140,9 @@ namespace VisualStudio {
 		public EditPoint CreateEditPoint() { return Host.Of<EditPoint>(new Point { Doc = Doc, Pos = Pos }); }
 		public int get_Line() { return Doc.Text.Substring(0, Pos).Split('\n').Length; }
 		public bool FindPattern(string pattern, int options, ref EditPoint endPoint, ref TextRanges tags) {
+			pattern = Regex.Escape(pattern);
 			if ((options & (int)vsFindOptions.vsFindOptionsMatchWholeWord) != 0)
-				pattern = @"(?<!\w)" + Regex.Escape(pattern) + @"(?!\w)";
-			else
-				pattern = Regex.Escape(pattern);
+				pattern = @"(?<!\w)" + pattern + @"(?!\w)";
 			Match match = new Regex(pattern).Match(Doc.Text, Pos);
 			if (!match.Success)
 				return false;
