@@ -122,9 +122,9 @@ namespace FunctionsAddIn {
 					//Can activate the command only when some lines of code selected
 					//Can activate the command only when the language is CSharp
 					if(selection.Text.Length>0 && language.Equals("CSharp")){
-						status = (vsCommandStatus) vsCommandStatus.vsCommandStatusEnabled | vsCommandStatus.vsCommandStatusSupported;
+						status = vsCommandStatus.vsCommandStatusEnabled | vsCommandStatus.vsCommandStatusSupported;
 					}else{
-						status = (vsCommandStatus) vsCommandStatus.vsCommandStatusUnsupported;
+						status = vsCommandStatus.vsCommandStatusUnsupported;
 					}
 				}
 			}
