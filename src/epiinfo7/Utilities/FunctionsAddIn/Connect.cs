@@ -171,8 +171,7 @@ namespace FunctionsAddIn {
 				{
 					if(entryPoint.FindPattern("{",(int)vsFindOptions.vsFindOptionsMatchWholeWord,ref entryPoint,ref textRange))
 					{
-						int line=0;
-						line=entryPoint.Line;
+						int line=entryPoint.Line;
 						selection.MoveToLineAndOffset(line,0,true); //Move to the starting line of "{"
 						entryPoint.Insert("\t" + "\r\n" + "\n"); //Insert Tab
 						
