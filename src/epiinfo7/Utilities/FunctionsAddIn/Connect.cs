@@ -157,8 +157,8 @@ namespace FunctionsAddIn {
 		private bool AddToNewFunc()
 		{
 			bool isAddNewSuccess=false;
-			CreateNewFuncWindow cm=new CreateNewFuncWindow();
-			if(cm.ShowDialog()==DialogResult.OK)
+			CreateNewFuncWindow newFuncWindow=new CreateNewFuncWindow();
+			if(newFuncWindow.ShowDialog()==DialogResult.OK)
 			{
 				TextSelection selection = applicationObject.ActiveDocument.Selection as TextSelection; //Get Selection
 				selection.Cut(); //Cut selected text
@@ -181,7 +181,7 @@ namespace FunctionsAddIn {
 						entryPoint.Insert("\t\t/// </summary>" + "\n");
 						
 						//Insert Function
-						entryPoint.Insert("\t\t" + cm.AccessType + " " + cm.DataType + " " + cm.FunctionName + "()");
+						entryPoint.Insert("\t\t" + newFuncWindow.AccessType + " " + newFuncWindow.DataType + " " + newFuncWindow.FunctionName + "()");
 						entryPoint.Insert("\r\n");
 						entryPoint.Insert("\t\t{"); 
 						entryPoint.Insert("\r\n");
@@ -197,7 +197,7 @@ namespace FunctionsAddIn {
 					}
 				}
 			}
-			cm.Dispose(); //Dispose the Window
+			newFuncWindow.Dispose(); //Dispose the Window
 			return isAddNewSuccess;
 		}
 	}
