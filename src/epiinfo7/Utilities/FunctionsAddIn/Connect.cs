@@ -45,10 +45,10 @@ namespace FunctionsAddIn {
 				
 				object []contextGUIDS = new object[] { };
 				Commands cm = applicationObject.Commands;
-				_CommandBars _cmNew = (_CommandBars)applicationObject.CommandBars;
+				_CommandBars commandBars = (_CommandBars)applicationObject.CommandBars;
 				try
 				{
-					CommandBar codeBar = _cmNew["Code Window"];
+					CommandBar codeBar = commandBars["Code Window"];
 					Command cr = cm.AddNamedCommand(addInInstance, "AddToNew","Add To Function", "select the lines of code for new function" ,true,1554, ref contextGUIDS,(int)
 					(vsCommandStatus.vsCommandStatusEnabled | vsCommandStatus.vsCommandStatusSupported));
 					cr.AddControl(codeBar, 1);
